@@ -1,0 +1,262 @@
+using System;
+using System.Drawing;
+using System.Drawing.Imaging;
+using FilterBase;
+using Camera.Settings2;
+using System.IO;
+using System.Runtime.CompilerServices;
+using System.Runtime.InteropServices;
+using CompositeOperator = ImageMagickNET.CompositeOperator;
+
+namespace ImageLabelOverlay
+{
+    internal sealed class ImageLabelFilter : OverlayFilterBase
+    {
+        private IImageLabelSettings settings;
+        private ImageAttributes imageAttributes;
+        private Image labelImage;
+        private static ImageConverter imageConverter;
+        private Rectangle labelBounds;
+        private ImageMagickNET.Image magickLabel;
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private IImageLabelSettings GetSettings()
+        {
+            return settings;
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public void SetSettings(IImageLabelSettings value)
+        {
+            if (imageAttributes != null)
+            {
+                imageAttributes.Dispose();
+            }
+
+            imageAttributes = new ImageAttributes();
+            imageAttributes.SetColorMatrix(CreateColorMatrix(value), ColorMatrixFlag.Default, ColorAdjustType.Bitmap);
+            settings = value;
+            if (labelImage == null && settings.Image != null)
+            {
+                labelImage = GetSettings().Image;
+            }
+
+            if (!GetSettings().EnableRotation)
+            {
+                return;
+            }
+
+            RotateLabel(GetSettings().RotationAngle);
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private static ColorMatrix CreateColorMatrix(IImageLabelSettings value)
+        {
+            return new ColorMatrix { Matrix33 = value.EnableTransparency ? value.AlfaValue / (float)byte.MaxValue : 1f };
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private void LoadLabelImage(string path)
+        {
+            try
+            {
+                using (var fileStream = new FileStream(path, FileMode.Open, FileAccess.Read))
+                {
+                    using (var image = Image.FromStream(fileStream, true, false))
+                    {
+                        labelImage = new Bitmap(image.Width, image.Height, PixelFormat.Format32bppArgb);
+                        using (var graphics = Graphics.FromImage(labelImage))
+                        {
+                            graphics.DrawImage(image, 0, 0, image.Width, image.Height);
+                        }
+                    }
+                }
+            }
+            catch (UnauthorizedAccessException)
+            {
+                labelImage = null;
+                return;
+            }
+
+            if (settings.TransparentColors.Count == 0)
+            {
+                return;
+            }
+
+            foreach (var transparentColor in GetSettings().TransparentColors)
+            {
+                ApplyTransparentColor(transparentColor.Color, transparentColor.Intensity);
+            }
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private void ApplyTransparentColor(Color color, int intensity)
+        {
+            using (var attributes = new ImageAttributes())
+            {
+                var num = Convert.ToInt32(intensity * 1.25);
+                attributes.SetColorKey(
+                    Color.FromArgb(color.A, Math.Max(0, color.R - num), Math.Max(0, color.G - num), Math.Max(0, color.B - num)),
+                    Color.FromArgb(color.A, Math.Min(byte.MaxValue, color.R + num), Math.Min(byte.MaxValue, color.G + num),
+                        Math.Min(byte.MaxValue, color.B + num)));
+                using (var image =
+                    new Bitmap(labelImage.Width, labelImage.Height, labelImage.PixelFormat))
+                {
+                    image.MakeTransparent();
+                    using (var graphics = Graphics.FromImage(image))
+                    {
+                        graphics.DrawImage(labelImage, new Rectangle(0, 0, labelImage.Width, labelImage.Height), 0, 0,
+                            labelImage.Width, labelImage.Height, GraphicsUnit.Pixel, attributes);
+                    }
+
+                    labelImage.Dispose();
+                    labelImage = null;
+                    labelImage = (Bitmap)image.Clone();
+                }
+            }
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private bool CreateMagickLabel(ref Image image)
+        {
+            if (labelImage == null)
+            {
+                return false;
+            }
+
+            var array = ToByteArray(labelImage);
+            if (array == null || array.Length == 0)
+            {
+                return false;
+            }
+
+            magickLabel = new ImageMagickNET.Image(array);
+            Array.Clear(array, 0, array.Length);
+            array = null;
+            return true;
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private static byte[] ToByteArray(Image image)
+        {
+            if (image == null)
+            {
+                return null;
+            }
+
+            if (imageConverter == null)
+            {
+                imageConverter = new ImageConverter();
+            }
+
+            return (byte[])imageConverter.ConvertTo(image, typeof(byte[]));
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private void RotateLabel(float angle)
+        {
+            if (labelImage == null)
+            {
+                return;
+            }
+
+            var imageCenterPoint = new PointF(labelImage.Width / 2f, labelImage.Height / 2f);
+            var num = angle * Math.PI / 180.0;
+            var num2 = Math.Abs(Math.Cos(num));
+            var num3 = Math.Abs(Math.Sin(num));
+            var num4 = (int)(labelImage.Width * num2 + labelImage.Height * num3);
+            var num5 = (int)(labelImage.Width * num3 + labelImage.Height * num2);
+            using (var image = new Bitmap(num4, num5))
+            {
+                image.SetResolution(labelImage.HorizontalResolution, labelImage.VerticalResolution);
+                using (var graphics = Graphics.FromImage(image))
+                {
+                    graphics.TranslateTransform((num4 - labelImage.Width) / 2f,
+                        (num5 - labelImage.Height) / 2f);
+                    graphics.TranslateTransform(imageCenterPoint.X, imageCenterPoint.Y);
+                    graphics.RotateTransform(angle);
+                    graphics.TranslateTransform(-imageCenterPoint.X, -imageCenterPoint.Y);
+                    graphics.DrawImage(labelImage, new PointF(0f, 0f));
+                    labelImage.Dispose();
+                    labelImage = (Image)image.Clone();
+                }
+            }
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        protected override void DrawOverlay(ref Image image, DateTime time)
+        {
+            if (!GetSettings().Enabled)
+            {
+                return;
+            }
+            if (magickLabel == null && !CreateMagickLabel(ref image))
+            {
+                return;
+            }
+
+            if (magickLabel == null)
+            {
+                return;
+            }
+
+            var array = ToByteArray(image);
+            if (array == null || array.Length == 0)
+            {
+                return;
+            }
+
+            try
+            {
+                using (var magickImage = new ImageMagickNET.Image(array))
+                {
+                    magickImage.Composite(magickLabel, 0, 0, CompositeOperator.AtopCompositeOp);
+                    image.Dispose();
+                    image = null;
+                    image = magickImage.ToBitmap();
+                }
+            }
+            catch (SEHException)
+            {
+                if (image != null)
+                {
+                    using (var graphics = Graphics.FromImage(image))
+                    {
+                        if (labelImage != null)
+                        {
+                            graphics.DrawImage(labelImage, labelBounds, 0, 0, labelImage.Width,
+                                labelImage.Height, GraphicsUnit.Pixel, imageAttributes);
+                        }
+                    }
+                }
+            }
+
+            Array.Clear(array, 0, array.Length);
+            array = null;
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        protected override void DisposeResources()
+        {
+            if (imageAttributes != null)
+            {
+                imageAttributes.Dispose();
+                imageAttributes = null;
+            }
+
+            if (labelImage != null)
+            {
+                labelImage.Dispose();
+                labelImage = null;
+            }
+
+            if (magickLabel == null)
+            {
+                return;
+            }
+
+            magickLabel.Dispose();
+            magickLabel = null;
+        }
+    }
+}
