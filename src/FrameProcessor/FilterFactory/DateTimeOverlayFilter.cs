@@ -76,6 +76,7 @@ namespace IilnI5B0HTYG74mAtX
         private Font createFont(int width)
         {
             RichTextBox rtb = new RichTextBox { Rtf = this.sDateTime.RtfString };
+            rtb.SelectionStart = 0; // Mono leaves the caret at the end, after the RTF's formatting
 
             using (RichTextBox r = rtb)
             {

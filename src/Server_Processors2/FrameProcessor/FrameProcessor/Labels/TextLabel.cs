@@ -124,6 +124,7 @@ namespace TextLabel
             {
                 Rtf = GetSettings().RtfString
             };
+            richTextBox.SelectionStart = 0; // Mono leaves the caret at the end, after the RTF's formatting
 
             using (richTextBox)
             {

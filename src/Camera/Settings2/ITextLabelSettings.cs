@@ -1,0 +1,7 @@
+namespace Camera.Settings2
+{
+    public interface ITextLabelSettings : IGenericTextLabelSettings
+    {
+        bool IsTrialMessage { get; }
+    }
+}
