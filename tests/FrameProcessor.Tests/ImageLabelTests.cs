@@ -55,5 +55,37 @@ namespace FrameProcessor.Tests
             Assert.Equal(Frames.Gray, Frames.At(frame, 2, 0));
             Assert.Equal(Frames.Gray, Frames.At(frame, 10, 10));
         }
+
+        [Fact]
+        public void SettingsGivenAgainTurnTheLabelImageByTheNewAngle()
+        {
+            // A 20x10 label, red on the left, blue on the right, turned by 90 and then by 270: blue on top.
+            // The DrawImage label also moves down to the new Y.
+            var label = new Bitmap(20, 10);
+            label.SetResolution(96, 96);
+            using (var graphics = Graphics.FromImage(label))
+            {
+                graphics.Clear(Color.Red);
+                graphics.FillRectangle(Brushes.Blue, 10, 0, 10, 10);
+            }
+
+            var settings = new ImageSettings { Image = label, EnableRotation = true, RotationAngle = 90, Width = 50, Height = 50 };
+            var magick = Factory.CreateImageOverlayFilterUsingImageMagick(settings);
+            var draw = Factory.CreateImageOverlayFilterUsingDrawImage(settings);
+            Frames.Process(magick, Frames.Create(40, 40, Frames.Gray));
+            Frames.Process(draw, Frames.Create(40, 40, Frames.Gray));
+
+            settings.RotationAngle = 270;
+            settings.Y = 50;
+            ((ImageLabelOverlay.ImageLabelFilter)magick).SetSettings(settings);
+            ((ImageOverlay.ImageOverlayFilter)draw).Configure(settings);
+
+            foreach (var (filter, top) in new[] { (magick, 0), (draw, 20) })
+            {
+                var frame = Frames.Process(filter, Frames.Create(40, 40, Frames.Gray));
+                Assert.Equal(Color.Blue.ToArgb(), Frames.At(frame, 2, top + 2).ToArgb());
+                Assert.Equal(Color.Red.ToArgb(), Frames.At(frame, 2, top + 15).ToArgb());
+            }
+        }
     }
 }

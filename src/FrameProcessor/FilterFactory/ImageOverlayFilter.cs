@@ -26,8 +26,10 @@ namespace ImageOverlay
             initImageAttributes(o);
 
             this.sImage = o;
+            locationRectangle = Rectangle.Empty;
 
             // this will be preprocessed image (rotated, resized, etc.)           
+            disposePreprocessedImage();
             if (preprocessedImage == null)
             {
                 if (this.sImage.Image != null)

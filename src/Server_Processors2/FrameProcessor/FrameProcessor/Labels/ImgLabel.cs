@@ -36,9 +36,21 @@ namespace ImageLabelOverlay
             imageAttributes = new ImageAttributes();
             imageAttributes.SetColorMatrix(CreateColorMatrix(value), ColorMatrixFlag.Default, ColorAdjustType.Bitmap);
             settings = value;
+            if (labelImage != null)
+            {
+                labelImage.Dispose();
+                labelImage = null;
+            }
+
+            if (magickLabel != null)
+            {
+                magickLabel.Dispose();
+                magickLabel = null;
+            }
+
             if (labelImage == null && settings.Image != null)
             {
-                labelImage = GetSettings().Image;
+                labelImage = (Image)GetSettings().Image.Clone();
             }
 
             if (!GetSettings().EnableRotation)
