@@ -28,6 +28,7 @@ namespace ImageLabelOverlay
         [MethodImpl(MethodImplOptions.NoInlining)]
         public void SetSettings(IImageLabelSettings value)
         {
+            DisposeResources();
             if (imageAttributes != null)
             {
                 imageAttributes.Dispose();
@@ -36,18 +37,6 @@ namespace ImageLabelOverlay
             imageAttributes = new ImageAttributes();
             imageAttributes.SetColorMatrix(CreateColorMatrix(value), ColorMatrixFlag.Default, ColorAdjustType.Bitmap);
             settings = value;
-            if (labelImage != null)
-            {
-                labelImage.Dispose();
-                labelImage = null;
-            }
-
-            if (magickLabel != null)
-            {
-                magickLabel.Dispose();
-                magickLabel = null;
-            }
-
             if (labelImage == null && settings.Image != null)
             {
                 labelImage = (Image)GetSettings().Image.Clone();
