@@ -44,7 +44,7 @@ namespace FrameProcessor
 
         public IFrameFilter CreateDateTimeOverlayFilter(IDateTimeLabelSettings dateTimeLabel)
         {
-            IilnI5B0HTYG74mAtX.DateTimeOverlayFilter filter = new IilnI5B0HTYG74mAtX.DateTimeOverlayFilter();
+            DateTimeOverlay.DateTimeOverlayFilter filter = new DateTimeOverlay.DateTimeOverlayFilter();
             filter.SetLabelSettings(dateTimeLabel);
             return filter;
         }

@@ -5,7 +5,7 @@ using System;
 using System.Drawing;
 using System.Windows.Forms;
 
-namespace IilnI5B0HTYG74mAtX
+namespace DateTimeOverlay
 {
     internal sealed class DateTimeOverlayFilter : OverlayFilterBase
     {
