@@ -15,14 +15,14 @@ namespace FilterBase
 
 
         // This class requires dispose - read the entry at MSDN regarding the IDisposable pattern
-        public void ProcessFrame(ref Image o, DateTime v)
+        public void ProcessFrame(ref Image frame, DateTime frameArrivedTime)
         {
-            if (o == null)
+            if (frame == null)
                 return;
-            DrawOverlay(ref o, v);
+            DrawOverlay(ref frame, frameArrivedTime);
 
             if (GetSuccessor() != null)
-                GetSuccessor().ProcessFrame(ref o, v);
+                GetSuccessor().ProcessFrame(ref frame, frameArrivedTime);
         }
 
         private FrameProcessor.IFrameFilter GetSuccessor()
@@ -30,14 +30,14 @@ namespace FilterBase
             return successor;
         }
 
-        public void SetSuccessor(FrameProcessor.IFrameFilter o)
+        public void SetSuccessor(FrameProcessor.IFrameFilter nextFrameFilter)
         {
-            StoreSuccessor(o);
+            StoreSuccessor(nextFrameFilter);
         }
 
-        private void StoreSuccessor(FrameProcessor.IFrameFilter o)
+        private void StoreSuccessor(FrameProcessor.IFrameFilter nextFrameFilter)
         {
-            successor = o;
+            successor = nextFrameFilter;
         }
 
         private void Dispose(bool disposing)

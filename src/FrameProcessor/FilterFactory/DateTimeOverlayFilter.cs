@@ -16,17 +16,17 @@ namespace DateTimeOverlay
         private SolidBrush sbBackground;
         private bool firstFrame;
 
-        private IDateTimeLabelSettings sDateTime;
+        private IDateTimeLabelSettings dateTimeSettings;
 
         public void SetLabelSettings(IDateTimeLabelSettings s)
         {
-            this.sDateTime = s;
+            this.dateTimeSettings = s;
             this.firstFrame = true;
         }
 
         protected override void DrawOverlay(ref Image bm, DateTime time)
         {
-            if (!IsEnabledGenericTextLabelSettings(this.sDateTime))
+            if (!IsEnabledGenericTextLabelSettings(this.dateTimeSettings))
                 return;            
 
             using (Graphics g = Graphics.FromImage(bm))
@@ -40,7 +40,7 @@ namespace DateTimeOverlay
                     initImageResources(bm, g, text);
                 }
 
-                drawFinalRenctangleText(g, text);
+                drawFinalRectangleText(g, text);
             }
         }
 
@@ -51,14 +51,14 @@ namespace DateTimeOverlay
 
         private string formatDateTimeString(DateTime dt)
         {
-            return dt.ToString(sDateTime.DateTimeFormatString, LanguageManager.Instance.GetCurrentCultureInfo());
+            return dt.ToString(dateTimeSettings.DateTimeFormatString, LanguageManager.Instance.GetCurrentCultureInfo());
         }
 
         private void initImageResources(Image image, Graphics graph, string text)
         {
             DisposeResources();
 
-            sbTextColor = new SolidBrush(this.sDateTime.ForeColor);
+            sbTextColor = new SolidBrush(this.dateTimeSettings.ForeColor);
 
             fText = createFont(image.Width);
             
@@ -75,14 +75,14 @@ namespace DateTimeOverlay
 
         private Font createFont(int width)
         {
-            RichTextBox rtb = new RichTextBox { Rtf = this.sDateTime.RtfString };
+            RichTextBox rtb = new RichTextBox { Rtf = this.dateTimeSettings.RtfString };
             rtb.SelectionStart = 0; // Mono leaves the caret at the end, after the RTF's formatting
 
             using (RichTextBox r = rtb)
             {
                 using (FontFamily fontFamily = r.SelectionFont.FontFamily)
                 {
-                    var fSize = (float)(this.sDateTime.FontSizeScalingFactor * width);
+                    var fSize = (float)(this.dateTimeSettings.FontSizeScalingFactor * width);
 
                     return new Font(fontFamily, fSize, r.SelectionFont.Style);
                 }
@@ -96,7 +96,7 @@ namespace DateTimeOverlay
 
         private SolidBrush createColorBackground()
         {
-            return new SolidBrush(Color.FromArgb(this.sDateTime.AlphaValue, this.sDateTime.BackColor));
+            return new SolidBrush(Color.FromArgb(this.dateTimeSettings.AlphaValue, this.dateTimeSettings.BackColor));
         }
 
         private RectangleF createTextBoundBox(Size imageSize, SizeF textSize)
@@ -106,7 +106,7 @@ namespace DateTimeOverlay
 
         private PointF calculateLocation(Size imageSize, SizeF textSize)
         {
-            switch (this.sDateTime.Location)
+            switch (this.dateTimeSettings.Location)
             {
                 case FrameCorner.TopLeft: return calculateTopLeftLocation();
                 case FrameCorner.TopRight: return calculateTopRightLocation(imageSize, textSize);
@@ -147,17 +147,17 @@ namespace DateTimeOverlay
 
         private PointF calculateCoordPositionLocation(Size imageSize, SizeF textSize)
         {
-            var x = (float)((this.sDateTime.X * imageSize.Width) / 100d);
+            var x = (float)((this.dateTimeSettings.X * imageSize.Width) / 100d);
 
             if ((x + textSize.Width) > imageSize.Width)
                 x = imageSize.Width - textSize.Width;
 
-            var y = (float)((this.sDateTime.Y * imageSize.Height) / 100d);
+            var y = (float)((this.dateTimeSettings.Y * imageSize.Height) / 100d);
 
             return new PointF(x, y);
         }
 
-        private void drawFinalRenctangleText(Graphics graphics, string text)
+        private void drawFinalRectangleText(Graphics graphics, string text)
         {
             graphics.FillRectangle(sbBackground, this.rText);
             graphics.DrawString(text, fText, sbTextColor, rText, stringFormat);

@@ -11,36 +11,36 @@ namespace ImageOverlay
         private ImageAttributes computedAttributes;
         private Image preprocessedImage;
         private Rectangle locationRectangle;
-        private IImageLabelSettings sImage;
+        private IImageLabelSettings imageSettings;
 
         private IImageLabelSettings getImageSettings()
         {
-            return this.sImage;
+            return this.imageSettings;
         }
 
-        public void Configure(IImageLabelSettings o)
+        public void Configure(IImageLabelSettings settings)
         {
             if (computedAttributes != null)
                 computedAttributes.Dispose();
 
-            initImageAttributes(o);
+            initImageAttributes(settings);
 
-            this.sImage = o;
+            this.imageSettings = settings;
             locationRectangle = Rectangle.Empty;
 
             // this will be preprocessed image (rotated, resized, etc.)           
             disposePreprocessedImage();
             if (preprocessedImage == null)
             {
-                if (this.sImage.Image != null)
+                if (this.imageSettings.Image != null)
                 {
                     // Create a copy of the image before applying ImageProcessings      
-                    this.preprocessedImage = (Image)this.sImage.Image.Clone();
+                    this.preprocessedImage = (Image)this.imageSettings.Image.Clone();
                 }
             }            
 
-            if (this.sImage.EnableRotation)
-                applyRotation(this.sImage.RotationAngle);
+            if (this.imageSettings.EnableRotation)
+                applyRotation(this.imageSettings.RotationAngle);
         }
 
         private void initImageAttributes(IImageLabelSettings s)
@@ -101,21 +101,21 @@ namespace ImageOverlay
         }
 
         // Actual image processing routine
-        protected override void DrawOverlay(ref Image o, DateTime v)
+        protected override void DrawOverlay(ref Image image, DateTime time)
         {
             if (!getImageSettings().Enabled)
                 return;
 
-            if (o == null)
+            if (image == null)
                 return;
 
             if (locationRectangle.IsEmpty)
-                locationRectangle = calculateRectangle(o);
+                locationRectangle = calculateRectangle(image);
 
             if (preprocessedImage == null)
                 return;
             
-            drawRectangle(o);
+            drawRectangle(image);
         }
 
         private Rectangle calculateRectangle(Image canvasImage)
