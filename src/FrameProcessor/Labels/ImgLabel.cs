@@ -95,11 +95,11 @@ namespace ImageLabelOverlay
         {
             using (var attributes = new ImageAttributes())
             {
-                var num = Convert.ToInt32(intensity * 1.25);
+                var tolerance = Convert.ToInt32(intensity * 1.25);
                 attributes.SetColorKey(
-                    Color.FromArgb(color.A, Math.Max(0, color.R - num), Math.Max(0, color.G - num), Math.Max(0, color.B - num)),
-                    Color.FromArgb(color.A, Math.Min(byte.MaxValue, color.R + num), Math.Min(byte.MaxValue, color.G + num),
-                        Math.Min(byte.MaxValue, color.B + num)));
+                    Color.FromArgb(color.A, Math.Max(0, color.R - tolerance), Math.Max(0, color.G - tolerance), Math.Max(0, color.B - tolerance)),
+                    Color.FromArgb(color.A, Math.Min(byte.MaxValue, color.R + tolerance), Math.Min(byte.MaxValue, color.G + tolerance),
+                        Math.Min(byte.MaxValue, color.B + tolerance)));
                 using (var image =
                     new Bitmap(labelImage.Width, labelImage.Height, labelImage.PixelFormat))
                 {
@@ -125,15 +125,14 @@ namespace ImageLabelOverlay
                 return false;
             }
 
-            var array = ToByteArray(labelImage);
-            if (array == null || array.Length == 0)
+            var labelBytes = ToByteArray(labelImage);
+            if (labelBytes == null || labelBytes.Length == 0)
             {
                 return false;
             }
 
-            magickLabel = new ImageMagickNET.Image(array);
-            Array.Clear(array, 0, array.Length);
-            array = null;
+            magickLabel = new ImageMagickNET.Image(labelBytes);
+            Array.Clear(labelBytes, 0, labelBytes.Length);
             return true;
         }
 
@@ -162,18 +161,18 @@ namespace ImageLabelOverlay
             }
 
             var imageCenterPoint = new PointF(labelImage.Width / 2f, labelImage.Height / 2f);
-            var num = angle * Math.PI / 180.0;
-            var num2 = Math.Abs(Math.Cos(num));
-            var num3 = Math.Abs(Math.Sin(num));
-            var num4 = (int)(labelImage.Width * num2 + labelImage.Height * num3);
-            var num5 = (int)(labelImage.Width * num3 + labelImage.Height * num2);
-            using (var image = new Bitmap(num4, num5))
+            var angleRadians = angle * Math.PI / 180.0;
+            var cosAngle = Math.Abs(Math.Cos(angleRadians));
+            var sinAngle = Math.Abs(Math.Sin(angleRadians));
+            var rotatedWidth = (int)(labelImage.Width * cosAngle + labelImage.Height * sinAngle);
+            var rotatedHeight = (int)(labelImage.Width * sinAngle + labelImage.Height * cosAngle);
+            using (var image = new Bitmap(rotatedWidth, rotatedHeight))
             {
                 image.SetResolution(labelImage.HorizontalResolution, labelImage.VerticalResolution);
                 using (var graphics = Graphics.FromImage(image))
                 {
-                    graphics.TranslateTransform((num4 - labelImage.Width) / 2f,
-                        (num5 - labelImage.Height) / 2f);
+                    graphics.TranslateTransform((rotatedWidth - labelImage.Width) / 2f,
+                        (rotatedHeight - labelImage.Height) / 2f);
                     graphics.TranslateTransform(imageCenterPoint.X, imageCenterPoint.Y);
                     graphics.RotateTransform(angle);
                     graphics.TranslateTransform(-imageCenterPoint.X, -imageCenterPoint.Y);
@@ -201,15 +200,15 @@ namespace ImageLabelOverlay
                 return;
             }
 
-            var array = ToByteArray(image);
-            if (array == null || array.Length == 0)
+            var frameBytes = ToByteArray(image);
+            if (frameBytes == null || frameBytes.Length == 0)
             {
                 return;
             }
 
             try
             {
-                using (var magickImage = new ImageMagickNET.Image(array))
+                using (var magickImage = new ImageMagickNET.Image(frameBytes))
                 {
                     magickImage.Composite(magickLabel, 0, 0, CompositeOperator.AtopCompositeOp);
                     image.Dispose();
@@ -232,8 +231,7 @@ namespace ImageLabelOverlay
                 }
             }
 
-            Array.Clear(array, 0, array.Length);
-            array = null;
+            Array.Clear(frameBytes, 0, frameBytes.Length);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]

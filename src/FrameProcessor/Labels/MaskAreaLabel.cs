@@ -80,21 +80,21 @@ namespace MaskArea
         [MethodImpl(MethodImplOptions.NoInlining)]
         private IEnumerable<PointF[]> GetScaledPolygons(Size size)
         {
-            var list = new List<PointF[]>();
-            foreach (var array in GetSettings().MaskAreaList)
+            var polygons = new List<PointF[]>();
+            foreach (var polygon in GetSettings().MaskAreaList)
             {
-                var list2 = new List<PointF>();
-                foreach (var pointF in array)
+                var points = new List<PointF>();
+                foreach (var point in polygon)
                 {
-                    var num = size.Width * pointF.X / 100f * GetScaleX();
-                    var num2 = size.Height * pointF.Y / 100f * GetScaleY();
-                    list2.Add(new PointF(num, num2));
+                    var x = size.Width * point.X / 100f * GetScaleX();
+                    var y = size.Height * point.Y / 100f * GetScaleY();
+                    points.Add(new PointF(x, y));
                 }
 
-                list.Add(list2.ToArray());
+                polygons.Add(points.ToArray());
             }
 
-            return list;
+            return polygons;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
