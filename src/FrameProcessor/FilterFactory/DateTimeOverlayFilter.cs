@@ -78,13 +78,13 @@ namespace DateTimeOverlay
             RichTextBox rtb = new RichTextBox { Rtf = this.dateTimeSettings.RtfString };
             rtb.SelectionStart = 0; // Mono leaves the caret at the end, after the RTF's formatting
 
-            using (RichTextBox r = rtb)
+            using (rtb)
             {
-                using (FontFamily fontFamily = r.SelectionFont.FontFamily)
+                using (FontFamily fontFamily = rtb.SelectionFont.FontFamily)
                 {
                     var fSize = (float)(this.dateTimeSettings.FontSizeScalingFactor * width);
 
-                    return new Font(fontFamily, fSize, r.SelectionFont.Style);
+                    return new Font(fontFamily, fSize, rtb.SelectionFont.Style);
                 }
             }
         }

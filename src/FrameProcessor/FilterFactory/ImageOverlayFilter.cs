@@ -52,8 +52,7 @@ namespace ImageOverlay
 
         private static ColorMatrix createColorMatrix(IImageLabelSettings s)
         {
-            var cm = new ColorMatrix { Matrix33 = s.EnableTransparency ? ((float)s.AlfaValue / 255) : 1 };
-            return cm;
+            return new ColorMatrix { Matrix33 = s.EnableTransparency ? ((float)s.AlfaValue / byte.MaxValue) : 1 };
         }
 
         private void applyRotation(float angle)
@@ -67,10 +66,10 @@ namespace ImageOverlay
 
             using (Graphics imageGraph = Graphics.FromImage(newBitmap))
             {
-                PointF pointRotation = new PointF((float)preprocessedImage.Width / 2, (float)preprocessedImage.Height / 2);
+                PointF pointRotation = new PointF(preprocessedImage.Width / 2f, preprocessedImage.Height / 2f);
 
-                float dx = ((float)newBitmap.Width - (float)preprocessedImage.Width) / 2;
-                float dy = ((float)newBitmap.Height - (float)preprocessedImage.Height) / 2;
+                float dx = (newBitmap.Width - preprocessedImage.Width) / 2f;
+                float dy = (newBitmap.Height - preprocessedImage.Height) / 2f;
 
                 imageGraph.TranslateTransform(dx, dy);
 

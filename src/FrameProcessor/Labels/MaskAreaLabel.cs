@@ -100,7 +100,7 @@ namespace MaskArea
         [MethodImpl(MethodImplOptions.NoInlining)]
         private static Region CreateRegion(IEnumerable<PointF[]> polygons)
         {
-            var region = new Region(new Rectangle(0, 0, 0, 0));
+            var region = new Region(Rectangle.Empty);
             foreach (var points in polygons)
             {
                 using (var graphicsPath = new GraphicsPath())
@@ -132,7 +132,7 @@ namespace MaskArea
         [MethodImpl(MethodImplOptions.NoInlining)]
         private static void FillRegion(Graphics graphics, Region region)
         {
-            using (var solidBrush = new SolidBrush(Color.FromArgb(135, 255, 255, 255)))
+            using (var solidBrush = new SolidBrush(Color.FromArgb(135, Color.White)))
             {
                 graphics.FillRegion(solidBrush, region);
             }

@@ -60,7 +60,7 @@ namespace ImageRotation
             {
                 if (previous != null)
                 {
-                    ((IDisposable)previous).Dispose();
+                    previous.Dispose();
                 }
             }
 
@@ -73,7 +73,7 @@ namespace ImageRotation
             {
                 if (previous != null)
                 {
-                    ((IDisposable)previous).Dispose();
+                    previous.Dispose();
                 }
             }
         }
